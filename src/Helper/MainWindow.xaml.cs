@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.IO.Compression;
 using Microsoft.SqlServer.Management.Smo;
 using Microsoft.SqlServer.Management.Common;
@@ -31,7 +31,7 @@ namespace Helper
 
         // sql conneciton string
         private string sqlConnString = string.Format(
-                    "Server={0};Database=master;User ID={1};Password={2};",
+                    "Server={0};Database=master;User ID={1};Password={2};TrustServerCertificate=True;",
                     ConfigurationManager.AppSettings["server"], ConfigurationManager.AppSettings["user"], ConfigurationManager.AppSettings["pass"]);
 
         string myDir = Environment.GetEnvironmentVariable("TEMP") + "\\RDBS\\Satage1\\";
@@ -231,7 +231,7 @@ namespace Helper
         private void connectionButton_Click(object sender, RoutedEventArgs e)
         {
             connectionString =
-                    string.Format("Data Source=" + server + ";User ID=" + user + ";Password=" + password + ";");
+                    string.Format("Data Source=" + server + ";User ID=" + user + ";Password=" + password + ";TrustServerCertificate=True;");
 
             
             try
@@ -756,7 +756,7 @@ namespace Helper
                 }
             }
 
-            if (nameOfQueryForSaveTextBox.Text == "TRZPro_change_collation1")
+            else if (nameOfQueryForSaveTextBox.Text == "TRZPro_change_collation1")
             {
                 
 
@@ -987,7 +987,6 @@ namespace Helper
                 con.SqlQuery(Helper.Properties.Resources.SelectSingleUserQuery);
                 DataTable load = con.QueryEx();
                 load.Columns.Add(checkedColumn);
-                con.da.Fill(load);
 
                 dataGrid1.ItemsSource = load.DefaultView;
 
@@ -1551,7 +1550,6 @@ RESTORE FILELISTONLY
                 checkedColumn.DefaultValue = false;
                 table.Columns.Add(checkedColumn);
 
-                con.da.Fill(table);
                 dataGrid1.ItemsSource = table.DefaultView;
 
 
@@ -3187,7 +3185,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
                 try
                 {
 
-                    string qq = "Server=intranet.example;Database=FAKTURI2017;User Id=sa;Password=YOUR_PASSWORD;";
+                    string qq = "Server=intranet.example;Database=FAKTURI2017;User Id=sa;Password=YOUR_PASSWORD;TrustServerCertificate=True;";
                     SqlConnection connection = new SqlConnection(qq);
                     string script = "select top(1) email from partners where Bulstat=@bulstat";
 
@@ -3214,7 +3212,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
             {
                 try
                 {
-                    string qq = "Server=203.0.113.10;Database=FAKTURI2017;User Id=sa;Password=YOUR_PASSWORD;";
+                    string qq = "Server=203.0.113.10;Database=FAKTURI2017;User Id=sa;Password=YOUR_PASSWORD;TrustServerCertificate=True;";
                     SqlConnection connection = new SqlConnection(qq);
                     string script = "select top(1) email from partners where Bulstat=@bulstat";
 
