@@ -74,6 +74,7 @@ namespace Microsoft.Office.Interop.Outlook
 		Attachments Attachments { get; }
 
 		[DispId(61557)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
 		void Send();
 	}
 
@@ -95,6 +96,7 @@ namespace Microsoft.Office.Interop.Outlook
 	{
 		[DispId(266)]
 		[return: MarshalAs(UnmanagedType.IDispatch)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
 		object CreateItem([In] OlItemType ItemType);
 	}
 }
