@@ -54,7 +54,7 @@ namespace Helper
                 var directorySecurity = directoryInfo.GetAccessControl();
                 directorySecurity.AddAccessRule(
                      new FileSystemAccessRule(
-                        new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null),
+                        new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.ServiceSid, null),
                             System.Security.AccessControl.FileSystemRights.FullControl,
                             System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit,
                             System.Security.AccessControl.PropagationFlags.NoPropagateInherit,
@@ -71,7 +71,7 @@ namespace Helper
                 var directorySecurity = directoryInfo.GetAccessControl();
                 directorySecurity.AddAccessRule(
                      new FileSystemAccessRule(
-                        new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null),
+                        new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.ServiceSid, null),
                             System.Security.AccessControl.FileSystemRights.FullControl,
                             System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit,
                             System.Security.AccessControl.PropagationFlags.NoPropagateInherit,
@@ -88,7 +88,7 @@ namespace Helper
                 var directorySecurity = directoryInfo.GetAccessControl();
                 directorySecurity.AddAccessRule(
                      new FileSystemAccessRule(
-                        new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null),
+                        new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.ServiceSid, null),
                             System.Security.AccessControl.FileSystemRights.FullControl,
                             System.Security.AccessControl.InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit,
                             System.Security.AccessControl.PropagationFlags.NoPropagateInherit,
@@ -105,12 +105,19 @@ namespace Helper
 
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.CreateSpecificCulture("en");
 
-            string externalIp = new System.Net.WebClient().DownloadString("http://icanhazip.com");
+            string externalIp = "";
+            try
+            {
+                externalIp = new System.Net.WebClient().DownloadString("http://icanhazip.com");
+            }
+            catch (System.Net.WebException)
+            {
+            }
             if (externalIp.ToString() == "203.0.113.10\n")
             {
                 try
                 {
-                    AutoUpdaterDotNET.AutoUpdater.Start("http://intranet.example/accountHelperUpdater.xml");
+                    AutoUpdaterDotNET.AutoUpdater.Start("https://intranet.example/accountHelperUpdater.xml");
                 }
                 catch (Exception xc)
                 {
@@ -121,7 +128,7 @@ namespace Helper
             {
                 try
                 {
-                    AutoUpdaterDotNET.AutoUpdater.Start("http://203.0.113.10/accountHelperUpdater.xml");
+                    AutoUpdaterDotNET.AutoUpdater.Start("https://203.0.113.10/accountHelperUpdater.xml");
 
                 }
                 catch (Exception xc)
@@ -129,25 +136,31 @@ namespace Helper
                     MessageBox.Show(xc.Message);                   
                 }
             }
-            if(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{60680FEC-A16A-40A4-8060-920DA2CCB4A5}") == null)
+            try
             {
-                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{60680FEC-A16A-40A4-8060-920DA2CCB4A5}");
-            }
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{60680FEC-A16A-40A4-8060-920DA2CCB4A5}",true);
-            
-            if(key.GetValue("DisplayVersion",null) == null)
-            {
-                key.CreateSubKey("DisplayVersion");
-                key.SetValue("DisplayVersion", Assembly.GetName().Version, RegistryValueKind.String);
-            }
-            else
-            {
-                string rs =  key.GetValue("DisplayVersion").ToString();
-                if(rs.ToString() != Assembly.GetName().Version.ToString())
+                if(Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{60680FEC-A16A-40A4-8060-920DA2CCB4A5}") == null)
+                {
+                    Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{60680FEC-A16A-40A4-8060-920DA2CCB4A5}");
+                }
+                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{60680FEC-A16A-40A4-8060-920DA2CCB4A5}",true);
+                
+                if(key.GetValue("DisplayVersion",null) == null)
                 {
                     key.SetValue("DisplayVersion", Assembly.GetName().Version, RegistryValueKind.String);
                 }
+                else
+                {
+                    string rs =  key.GetValue("DisplayVersion").ToString();
+                    if(rs.ToString() != Assembly.GetName().Version.ToString())
+                    {
+                        key.SetValue("DisplayVersion", Assembly.GetName().Version, RegistryValueKind.String);
+                    }
+                }
                 key.Close();
+            }
+            catch (Exception xc)
+            {
+                MessageBox.Show(xc.Message);
             }
             
         }
@@ -901,7 +914,6 @@ namespace Helper
                 dataTableSelectDatabases.Columns.Add("ldfs", typeof(string));
 
                 
-                var aplt = folderDlg.SelectedPath.ToString();
 
                 foreach (var booksTrk in noMatchingNames)
                 {
@@ -910,7 +922,7 @@ namespace Helper
                     {
 
 
-                        dataTableSelectDatabases.Rows.Add(booksTrk, aplt, fileLDF);
+                        dataTableSelectDatabases.Rows.Add(booksTrk, Path.GetDirectoryName(fileEntries.First(fileName => Path.GetFileNameWithoutExtension(fileName) == booksTrk)), fileLDF);
                     }
                 }
 
@@ -945,7 +957,10 @@ namespace Helper
                             con.user = user;
                             con.password = password;
                             con.OpenConnection();
-                            con.SqlQuery("sp_attach_db '" + rowView.Row[0].ToString() + "', '" + rowView.Row[1].ToString() + "\\" + rowView.Row[0].ToString() + ".mdf', '" + rowView.Row[2].ToString() + "';");
+                            con.SqlQuery("sp_attach_db @name, @mdf, @ldf;");
+                            con.cmd.Parameters.AddWithValue("@name", rowView.Row[0].ToString());
+                            con.cmd.Parameters.AddWithValue("@mdf", rowView.Row[1].ToString() + "\\" + rowView.Row[0].ToString() + ".mdf");
+                            con.cmd.Parameters.AddWithValue("@ldf", rowView.Row[2].ToString());
                             con.NonQueryEx();
 
                         }
@@ -1073,14 +1088,14 @@ namespace Helper
             {
                 FileInfo myFile = new FileInfo(files[i]);
                 FileInfo RawFileName = new FileInfo(files[i]);
-                table.Rows.Add(Path.GetFileNameWithoutExtension(myFile.Name), Path.GetFullPath(folderDlg.SelectedPath), Path.GetFileName(RawFileName.Name)?.ToString());
+                table.Rows.Add(Path.GetFileNameWithoutExtension(myFile.Name), myFile.DirectoryName, Path.GetFileName(RawFileName.Name)?.ToString());
             }
 
             for (int i = 0; i < filesZip.Length; ++i)
             {
                 FileInfo myFile = new FileInfo(filesZip[i]);
                 FileInfo RawFileName = new FileInfo(filesZip[i]);
-                table.Rows.Add(Path.GetFileNameWithoutExtension(myFile.Name), Path.GetFullPath(folderDlg.SelectedPath), Path.GetFileName(RawFileName.Name)?.ToString());
+                table.Rows.Add(Path.GetFileNameWithoutExtension(myFile.Name), myFile.DirectoryName, Path.GetFileName(RawFileName.Name)?.ToString());
             }
 
 
@@ -1131,14 +1146,15 @@ namespace Helper
                         "end\r\n" +
                         "\r\n" +
                         "declare @path nvarchar(100);\r\n" +
-                        "set @path = @dir + '" + rowView.Row[0].ToString() + "';\r\n" +
+                        "set @path = @dir + @name;\r\n" +
                         "declare @path2 nvarchar(100);\r\n" +
-                        "set @path2 = @dir + '" + rowView.Row[0].ToString() + ".mdf';\r\n" +
+                        "set @path2 = @dir + @name + '.mdf';\r\n" +
                         "declare @path3 nvarchar(100);\r\n" +
-                        "set @path3 = @dir + '" + rowView.Row[0].ToString() + "_log.ldf';\r\n" +
+                        "set @path3 = @dir + @name + '_log.ldf';\r\n" +
                         @"                                                    Declare @dbname sysname
 
-                                                    Set @dbname = '" + rowView.Row[0].ToString() + @"'
+                                                    Set @dbname = @name
+                                                    Declare @quotedDbname nvarchar(258) = QUOTENAME(@dbname)
 
                                                     Declare @spid int
                                                     Select @spid = min(spid) from master.dbo.sysprocesses
@@ -1151,16 +1167,16 @@ namespace Helper
                                                     End
                                                     IF EXISTS (SELECT 1 FROM master.dbo.sysdatabases WHERE name = ''+@dbname+'')
                                                     BEGIN
-                                                        ALTER DATABASE " + rowView.Row[0].ToString() + @"
+                                                        EXEC('ALTER DATABASE ' + @quotedDbname + '
                                                         SET SINGLE_USER WITH 
-                                                        ROLLBACK IMMEDIATE
+                                                        ROLLBACK IMMEDIATE')
                                                     END
-                                                    IF EXISTS (SELECT 1 FROM master.dbo.sysdatabases WHERE name = '" + rowView.Row[0].ToString() + @"')
+                                                    IF EXISTS (SELECT 1 FROM master.dbo.sysdatabases WHERE name = @dbname)
                                                     BEGIN
-                                                        DROP DATABASE " + rowView.Row[0].ToString() + @"
+                                                        EXEC('DROP DATABASE ' + @quotedDbname)
                                                     END
 -------------------------------------------------------------------------------------
-DECLARE @Path4 VARCHAR(1000)= N'"+ rowView.Row[1].ToString() + "\\" + rowView.Row[0].ToString()+ ".bak' "
+DECLARE @Path4 VARCHAR(1000)= @bakPath "
                         +  @"
 
 DECLARE @Table TABLE
@@ -1191,23 +1207,24 @@ DECLARE @Table TABLE
 DECLARE @LogicalNameData VARCHAR(128) ,
     @LogicalNameLog VARCHAR(128)
 INSERT  INTO @table
-        EXEC ( '
+        EXEC sp_executesql N'
 RESTORE FILELISTONLY 
-   FROM DISK=''' + @Path4 + '''
-   '
-            )
+   FROM DISK = @Path4
+   ', N'@Path4 VARCHAR(1000)', @Path4
 			SET @LogicalNameData=(SELECT LogicalName FROM @Table WHERE Type='D')
    SET @LogicalNameLog=(SELECT LogicalName FROM @Table WHERE Type='L')
 
 
 -------------------------------------------------------------------------------------
-                                                                            RESTORE DATABASE "+rowView.Row[0].ToString() + @"
-                                                                            FROM DISK = '" + rowView.Row[1].ToString() + "\\" + rowView.Row[0].ToString() + @".bak' 
+                                                                            RESTORE DATABASE @dbname
+                                                                            FROM DISK = @Path4
                                                                             WITH
                                                                             MOVE @LogicalNameData  TO  @path2,
                                                                             MOVE @LogicalNameLog TO @path3
 ,stats=10,replace
                                                     ");
+                                con.cmd.Parameters.AddWithValue("@name", rowView.Row[0].ToString());
+                                con.cmd.Parameters.AddWithValue("@bakPath", rowView.Row[1].ToString() + "\\" + rowView.Row[0].ToString() + ".bak");
                                 con.NonQueryEx();
 
 
@@ -1221,7 +1238,7 @@ RESTORE FILELISTONLY
                             var filepathg = rowView.Row[1].ToString() + "\\"+ rowView.Row[2].ToString();
                             var zipNewPath = rowView.Row[1].ToString() + "\\";
                             //open zip and get look inside 
-                            var farZip = ZipFile.OpenRead(filepathg);
+                            using (var farZip = ZipFile.OpenRead(filepathg))
                             if (farZip.Entries != null && farZip.Entries.Count > 0)
                             {
                                 foreach (ZipArchiveEntry entry in farZip.Entries)
@@ -1261,14 +1278,15 @@ RESTORE FILELISTONLY
                         "end\r\n" +
                         "\r\n" +
                         "declare @path nvarchar(100);\r\n" +
-                        "set @path = @dir + '" + uno3.ToString() + "';\r\n" +
+                        "set @path = @dir + @name;\r\n" +
                         "declare @path2 nvarchar(100);\r\n" +
-                        "set @path2 = @dir + '" + uno3.ToString() + ".mdf';\r\n" +
+                        "set @path2 = @dir + @name + '.mdf';\r\n" +
                         "declare @path3 nvarchar(100);\r\n" +
-                        "set @path3 = @dir + '" + uno3.ToString() + "_log.ldf';\r\n" +
+                        "set @path3 = @dir + @name + '_log.ldf';\r\n" +
                                                     @"                                                    Declare @dbname sysname
 
-                                                    Set @dbname = '" + uno3.ToString() + @"'
+                                                    Set @dbname = @name
+                                                    Declare @quotedDbname nvarchar(258) = QUOTENAME(@dbname)
 
                                                     Declare @spid int
                                                     Select @spid = min(spid) from master.dbo.sysprocesses
@@ -1281,16 +1299,16 @@ RESTORE FILELISTONLY
                                                     End
                                                      IF EXISTS (SELECT 1 FROM master.dbo.sysdatabases WHERE name = ''+@dbname+'')
                                                     BEGIN
-                                                        ALTER DATABASE " + uno3.ToString() + @"
+                                                        EXEC('ALTER DATABASE ' + @quotedDbname + '
                                                         SET SINGLE_USER WITH 
-                                                        ROLLBACK IMMEDIATE
+                                                        ROLLBACK IMMEDIATE')
                                                     END
-                                                    IF EXISTS (SELECT 1 FROM master.dbo.sysdatabases WHERE name = '" + uno3.ToString() + @"')
+                                                    IF EXISTS (SELECT 1 FROM master.dbo.sysdatabases WHERE name = @dbname)
                                                     BEGIN
-                                                        DROP DATABASE " + uno3.ToString() + @"
+                                                        EXEC('DROP DATABASE ' + @quotedDbname)
                                                     END
                                                     -------------------------------------------------------------------------------------
-                                                    DECLARE @Path4 VARCHAR(1000)= N'" + ArchiveFolder.ToString() +uno3.ToString()  + ".bak'" +
+                                                    DECLARE @Path4 VARCHAR(1000)= @bakPath" +
                                                           @"
 
                                                     DECLARE @Table TABLE
@@ -1321,23 +1339,24 @@ RESTORE FILELISTONLY
                                                     DECLARE @LogicalNameData VARCHAR(128) ,
                                                         @LogicalNameLog VARCHAR(128)
                                                     INSERT  INTO @table
-                                                            EXEC ( '
+                                                            EXEC sp_executesql N'
                                                     RESTORE FILELISTONLY 
-                                                       FROM DISK=''' + @Path4 + '''
-                                                       '
-                                                                )
+                                                       FROM DISK = @Path4
+                                                       ', N'@Path4 VARCHAR(1000)', @Path4
 			                                                    SET @LogicalNameData=(SELECT LogicalName FROM @Table WHERE Type='D')
                                                        SET @LogicalNameLog=(SELECT LogicalName FROM @Table WHERE Type='L')
 
 
                                                     -------------------------------------------------------------------------------------
 
-                                                                            RESTORE DATABASE " + uno3.ToString() + @"
-                                                                            FROM DISK = '" + ArchiveFolder.ToString() + uno3.ToString() + @".bak' 
+                                                                            RESTORE DATABASE @dbname
+                                                                            FROM DISK = @Path4
                                                                             WITH
                                                                             MOVE @LogicalNameData TO  @path2,
                                                                             MOVE @LogicalNameLog TO @path3
 ,stats=10,replace");
+                                                        con.cmd.Parameters.AddWithValue("@name", uno3);
+                                                        con.cmd.Parameters.AddWithValue("@bakPath", ArchiveFolder + uno3 + ".bak");
                                                         con.NonQueryEx();
 
 
@@ -1501,9 +1520,7 @@ RESTORE FILELISTONLY
 
                 con.OpenConnection();
                 SqlCommand kommand = new SqlCommand("use " + databaseForQueryComboBox.Text + " " + queryTextBox.Text ?? "", con.conn);
-                kommand.CommandText.Replace("Go", "");
-                kommand.CommandText.Replace("GO", "");
-                kommand.CommandText.Replace("go", "");
+                kommand.CommandText = System.Text.RegularExpressions.Regex.Replace(kommand.CommandText, @"^\s*go\s*$", "", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 SqlDataAdapter da = new SqlDataAdapter(kommand);
 
                 da.Fill(table3);
@@ -2183,7 +2200,7 @@ GO" ;
                     try
                     {
 
-                        script = file2.OpenText().ReadToEnd();
+                        script = File.ReadAllText(file2.FullName);
 
 
                         server.ConnectionContext.ExecuteNonQuery(script);
@@ -2194,6 +2211,7 @@ GO" ;
                     {
                         MessageBox.Show(ed.Message);
                     }
+                    file2.Delete();
 
                 }
             }
@@ -2214,10 +2232,10 @@ GO" ;
                         var scriptText = file2.FullName;
                         StreamReader sr = new StreamReader(file2.FullName, Encoding.GetEncoding("windows-1251"));
                         string url = sr.ReadToEnd();
-                        
+                        sr.Close();
 
                         server.ConnectionContext.ExecuteNonQuery(url);
-                        sr.Close();
+                        file2.Delete();
                        
                         server.ConnectionContext.Disconnect();
                     }
@@ -3179,13 +3197,20 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
         private void SearchEmailEIKButton_Click(object sender, RoutedEventArgs e)
         {
             //check for internal users
-            string externalIp = new System.Net.WebClient().DownloadString("http://icanhazip.com");
+            string externalIp = "";
+            try
+            {
+                externalIp = new System.Net.WebClient().DownloadString("http://icanhazip.com");
+            }
+            catch (System.Net.WebException)
+            {
+            }
             if (externalIp.ToString() == "203.0.113.10\n")
             {
                 try
                 {
 
-                    string qq = "Server=intranet.example;Database=FAKTURI2017;User Id=sa;Password=YOUR_PASSWORD;TrustServerCertificate=True;";
+                    string qq = "Server=intranet.example;Database=FAKTURI2017;User Id=" + ConfigurationManager.AppSettings["eikUser"] + ";Password=" + ConfigurationManager.AppSettings["eikPass"] + ";TrustServerCertificate=True;";
                     SqlConnection connection = new SqlConnection(qq);
                     string script = "select top(1) email from partners where Bulstat=@bulstat";
 
@@ -3212,7 +3237,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
             {
                 try
                 {
-                    string qq = "Server=203.0.113.10;Database=FAKTURI2017;User Id=sa;Password=YOUR_PASSWORD;TrustServerCertificate=True;";
+                    string qq = "Server=203.0.113.10;Database=FAKTURI2017;User Id=" + ConfigurationManager.AppSettings["eikUser"] + ";Password=" + ConfigurationManager.AppSettings["eikPass"] + ";TrustServerCertificate=True;";
                     SqlConnection connection = new SqlConnection(qq);
                     string script = "select top(1) email from partners where Bulstat=@bulstat";
 
