@@ -113,7 +113,7 @@ namespace Helper
             catch (System.Net.WebException)
             {
             }
-            if (externalIp.ToString() == "203.0.113.10\n")
+            if (externalIp == "203.0.113.10\n")
             {
                 try
                 {
@@ -124,7 +124,7 @@ namespace Helper
                     MessageBox.Show(xc.Message);                   
                 }
             }
-            else if (externalIp.ToString() != "203.0.113.10\n")
+            else if (externalIp != "203.0.113.10\n")
             {
                 try
                 {
@@ -261,7 +261,7 @@ namespace Helper
             catch (Exception ex)
             {
        
-                MessageBox.Show("Невалидно име или парола! \r\n                " + ex.Message ?? "","Грешка", MessageBoxButton.OK);
+                MessageBox.Show("Невалидно име или парола! \r\n                " + ex.Message,"Грешка", MessageBoxButton.OK);
                 databaseDataGrid.Columns.Clear();
             }
          
@@ -287,7 +287,7 @@ namespace Helper
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Не е създаден TelbebexDatabaseCatalog. \r\n                " + ex.Message ?? "","Грешка");
+                MessageBox.Show("Не е създаден TelbebexDatabaseCatalog. \r\n                " + ex.Message,"Грешка");
                 
             }
 
@@ -392,8 +392,8 @@ namespace Helper
 
                 while (dataReader.Read())
                 {
-                    sqlVerzion = dataReader[0] + " " + dataReader[1] + " " + dataReader[2] + " " + dataReader[3] ?? "";
-                    sqlVersionShowLabel.Content = sqlVerzion.ToString();
+                    sqlVerzion = dataReader[0] + " " + dataReader[1] + " " + dataReader[2] + " " + dataReader[3];
+                    sqlVersionShowLabel.Content = sqlVerzion;
 
                 }
             }
@@ -433,7 +433,7 @@ namespace Helper
                 while (dataReader.Read())
                 {
                     instances = dataReader[0].ToString();
-                    InstancesComboBox.Items.Add(instances.ToString());
+                    InstancesComboBox.Items.Add(instances);
                 }
                 InstancesComboBox.SelectedIndex = -1;
                 
@@ -464,146 +464,146 @@ namespace Helper
 
                 if (this.nameOfQueryForSaveTextBox.Text == "archiveAllDatabasesResource")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.archiveAllDatabasesResource.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.archiveAllDatabasesResource;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TRZPro_FIX_FormulaSalaryHistory_Duplication")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_FIX_FormulaSalaryHistory_Duplication.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_FIX_FormulaSalaryHistory_Duplication;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "InvoicePro_Fix__database_conversion_from_1_xx_to_2_xx")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.InvoicePro_Fix__database_conversion_from_1_xx_to_2_xx.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.InvoicePro_Fix__database_conversion_from_1_xx_to_2_xx;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TRZPro_UpdateEKATTE")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_UpdateEKATTE.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_UpdateEKATTE;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "DeltaPro_SP_RebuildAccountsTree")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_SP_RebuildAccountsTree.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_SP_RebuildAccountsTree;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "DeltaPro_fix_Разлика_в_начални_и_крайни_салда")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_fix_Разлика_в_начални_и_крайни_салда.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_fix_Разлика_в_начални_и_крайни_салда;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "DeltaPro_spPartnerDebtsReport1")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport1.ToString() + " " + Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport2.ToString() + " " + Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport3.ToString() + " " + Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport4.ToString() ?? "" ;
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport1 + " " + Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport2 + " " + Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport3 + " " + Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport4;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "DeltaPro_FixCashBookReport")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_FixCashBookReport.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_FixCashBookReport;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "WarehousePro_Insert_Templates")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro_Insert_Templates.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro_Insert_Templates;
                 }
                 else if (this.nameOfQueryForSaveTextBox.Text == "WarehousePro_Calculate_VAT")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro_Calculate_VAT.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro_Calculate_VAT;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "WarehousePro_Rebuild_Diff")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro_Rebuild_Diff.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro_Rebuild_Diff;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "WarehousePro_Rebuild_Store")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro_Rebuild_Store.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro_Rebuild_Store;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "WarehousePro_Dublicate_Docs")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro_Dublicate_Docs.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro_Dublicate_Docs;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "WarehousePro___Qtty_Diff")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro___Qtty_Diff.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.WarehousePro___Qtty_Diff;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TRZPro_UpdateSalaryMonthTime")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_UpdateSalaryMonthTime.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_UpdateSalaryMonthTime;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TRZPro___Delete_Възнаграждение_за_отработени_дни_СОЛ")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro___Delete_Възнаграждение_за_отработени_дни_СОЛ.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro___Delete_Възнаграждение_за_отработени_дни_СОЛ;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TRZPro_Delete_Code_999")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_Delete_Code_999.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_Delete_Code_999;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TRZPro_Update_SalaryMonth_Days")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_Update_SalaryMonth_Days.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_Update_SalaryMonth_Days;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TRZPro_Delete_Фиксиран_Доход_ТД")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_Delete_Фиксиран_Доход_ТД.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_Delete_Фиксиран_Доход_ТД;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TRZPro_EnumDekl1Fix")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_EnumDekl1Fix.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_EnumDekl1Fix;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "DeltaPro_Редакция_на_контиране")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_Редакция_на_контиране.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_Редакция_на_контиране;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "DeltaPro_FixAccountingPaymentDetail")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_FixAccountingPaymentDetail.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_FixAccountingPaymentDetail;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TRZPro_change_collation1")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_change_collation1.ToString() + " " + Helper.Properties.Resources.TRZPro_change_collation2.ToString() + " " + Helper.Properties.Resources.TRZPro_change_collation3.ToString() + " " + Helper.Properties.Resources.TRZPro_change_collation4.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_change_collation1 + " " + Helper.Properties.Resources.TRZPro_change_collation2 + " " + Helper.Properties.Resources.TRZPro_change_collation3 + " " + Helper.Properties.Resources.TRZPro_change_collation4;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "DeltaPro_Премахване_на_дублирани_основания_и_забележки")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_Премахване_на_дублирани_основания_и_забележки.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.DeltaPro_Премахване_на_дублирани_основания_и_забележки;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "RebuildIndexes")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.RebuildIndexes.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.RebuildIndexes;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TrzPro_Изтриване_на_отпуск_от_минали_години_за_списък_от_служители")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TrzPro_Изтриване_на_отпуск_от_минали_години_за_списък_от_служители.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TrzPro_Изтриване_на_отпуск_от_минали_години_за_списък_от_служители;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TrzPro_Copy_Salary_Month")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TrzPro_Copy_Salary_Month.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TrzPro_Copy_Salary_Month;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TRZPro___update_calendar_03_04_2019")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro___update_calendar_03_04_2019.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro___update_calendar_03_04_2019;
                 }
 
                 else if (this.nameOfQueryForSaveTextBox.Text == "TRZPro_RepairDifferencesBetweenEventsAndEventPayments")
                 {
-                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_RepairDifferencesBetweenEventsAndEventPayments.ToString();
+                    queryForSaveTextBox.Text = Helper.Properties.Resources.TRZPro_RepairDifferencesBetweenEventsAndEventPayments;
                 }
 
             }
@@ -682,7 +682,7 @@ namespace Helper
                         "\r\n" +
                         " \r\n" +
                         "-- specify database backup directory\r\n" +
-                        "SET @path = '" + folderBrowserDialog1.SelectedPath.ToString() + "\\'  \r\n" +
+                        "SET @path = '" + folderBrowserDialog1.SelectedPath + "\\'  \r\n" +
                         "\r\n" +
                         " \r\n" +
                         "-- specify filename format\r\n" +
@@ -744,13 +744,13 @@ namespace Helper
                             con.OpenConnection();
 
                             SqlCommand command1 = new SqlCommand(
-                                @"USE " + rowView.Row[0].ToString() + " " + Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport1 ?? "", con.conn);
+                                @"USE " + rowView.Row[0].ToString() + " " + Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport1, con.conn);
                             SqlCommand command2 = new SqlCommand(
-                                Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport2.ToString(), con.conn);
+                                Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport2, con.conn);
                             SqlCommand command3 = new SqlCommand(
-                                @"USE " + rowView.Row[0].ToString() + " " + Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport3.ToString() ?? "", con.conn);
+                                @"USE " + rowView.Row[0].ToString() + " " + Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport3, con.conn);
                             SqlCommand command4 = new SqlCommand(
-                                Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport4.ToString(), con.conn);
+                                Helper.Properties.Resources.DeltaPro_spPartnerDebtsReport4, con.conn);
 
                             command1.ExecuteNonQuery();
                             command2.ExecuteNonQuery();
@@ -759,13 +759,13 @@ namespace Helper
 
                             con.conn.Close();
 
-                            MessageBox.Show("Executed on " + rowView.Row[0].ToString() + "  \r\n    " + rowView.Row[1].ToString() ?? "");
+                            MessageBox.Show("Executed on " + rowView.Row[0].ToString() + "  \r\n    " + rowView.Row[1].ToString());
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Моля, първо натиснете бутон Свързване, изберете база и изберете заявка за изъплнение. \r\n                " + ex.Message ?? "" );
+                    MessageBox.Show("Моля, първо натиснете бутон Свързване, изберете база и изберете заявка за изъплнение. \r\n                " + ex.Message);
                 }
             }
 
@@ -788,13 +788,13 @@ namespace Helper
                             con.OpenConnection();
 
                             SqlCommand command1 = new SqlCommand(
-                                "USE " + rowView.Row[0].ToString() + " " + Helper.Properties.Resources.TRZPro_change_collation1.ToString() + " ", con.conn);
+                                "USE " + rowView.Row[0].ToString() + " " + Helper.Properties.Resources.TRZPro_change_collation1 + " ", con.conn);
                             SqlCommand command2 = new SqlCommand(
-                                Helper.Properties.Resources.TRZPro_change_collation2.ToString() + " ", con.conn);
+                                Helper.Properties.Resources.TRZPro_change_collation2 + " ", con.conn);
                             SqlCommand command3 = new SqlCommand(
-                                Helper.Properties.Resources.TRZPro_change_collation3.ToString() + " ", con.conn);
+                                Helper.Properties.Resources.TRZPro_change_collation3 + " ", con.conn);
                             SqlCommand command4 = new SqlCommand(
-                                Helper.Properties.Resources.TRZPro_change_collation4.ToString() + " use master alter database " + rowView.Row[0].ToString() + " set multi_user", con.conn);
+                                Helper.Properties.Resources.TRZPro_change_collation4 + " use master alter database " + rowView.Row[0].ToString() + " set multi_user", con.conn);
 
                             command1.ExecuteNonQuery();
                             command2.ExecuteNonQuery();
@@ -803,13 +803,13 @@ namespace Helper
 
                             con.conn.Close();
 
-                            MessageBox.Show("Executed on " + rowView.Row[0].ToString() + "  \r\n    " + rowView.Row[1].ToString() ?? "");
+                            MessageBox.Show("Executed on " + rowView.Row[0].ToString() + "  \r\n    " + rowView.Row[1].ToString());
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Моля, първо натиснете бутон Свързване, изберете база и изберете заявка за изъплнение. \r\n                " + ex.Message ?? "");
+                    MessageBox.Show("Моля, първо натиснете бутон Свързване, изберете база и изберете заявка за изъплнение. \r\n                " + ex.Message);
                 }
             }
             
@@ -828,16 +828,16 @@ namespace Helper
                             con.user = user;
                             con.password = password;
                             con.OpenConnection();
-                            con.SqlQuery(@"USE " + rowView.Row[0].ToString() + " " + queryForSaveTextBox.Text ?? "");
+                            con.SqlQuery(@"USE " + rowView.Row[0].ToString() + " " + queryForSaveTextBox.Text);
                             con.NonQueryEx();
 
-                            MessageBox.Show("Executed on " + rowView.Row[0].ToString() + "  \r\n                    " + rowView.Row[1].ToString() ?? "");
+                            MessageBox.Show("Executed on " + rowView.Row[0].ToString() + "  \r\n                    " + rowView.Row[1].ToString());
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Моля, първо натиснете бутон Свързване, изберете база и изберете заявка за изъплнение. \r\n                " + ex.Message ?? "");
+                    MessageBox.Show("Моля, първо натиснете бутон Свързване, изберете база и изберете заявка за изъплнение. \r\n                " + ex.Message);
                 }
 
             }
@@ -937,7 +937,7 @@ namespace Helper
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Моля, първо натиснете бутон Свързвне.  \r\n" + ex.Message ?? "");
+                MessageBox.Show("Моля, първо натиснете бутон Свързвне.  \r\n" + ex.Message);
             }
         }
 
@@ -1011,7 +1011,7 @@ namespace Helper
             }
             catch (Exception ex)
             {
-                MessageBox.Show("\r\n" + ex.Message ?? "");
+                MessageBox.Show("\r\n" + ex.Message);
             }
         }
 
@@ -1047,7 +1047,7 @@ namespace Helper
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Моля, първо натиснете бутон Свързване. \r\n" + ex.Message ?? "");
+                MessageBox.Show("Моля, първо натиснете бутон Свързване. \r\n" + ex.Message);
             }
         }
 
@@ -1070,8 +1070,8 @@ namespace Helper
 
 
 
-            string[] files = Directory.GetFiles(folderDlg.SelectedPath?? "", "*.bak", SearchOption.AllDirectories);
-            string[] filesZip = Directory.GetFiles(folderDlg.SelectedPath?? "", "*.zip", SearchOption.AllDirectories);
+            string[] files = Directory.GetFiles(folderDlg.SelectedPath, "*.bak", SearchOption.AllDirectories);
+            string[] filesZip = Directory.GetFiles(folderDlg.SelectedPath, "*.zip", SearchOption.AllDirectories);
 
             var filess = Directory.GetFiles(folderDlg.SelectedPath, "*.*")
                         .Where(s => s.EndsWith(".zip") || s.EndsWith(".bak"));
@@ -1243,7 +1243,7 @@ RESTORE FILELISTONLY
                             {
                                 foreach (ZipArchiveEntry entry in farZip.Entries)
                                 {
-                                    if(entry.FullName.ToString().Contains(".bak"))
+                                    if(entry.FullName.Contains(".bak"))
                                     {
                                         ZipFile.ExtractToDirectory(filepathg, ArchiveFolder);
                                         DirectoryInfo diraeq = new DirectoryInfo(ArchiveFolder);
@@ -1402,7 +1402,7 @@ RESTORE FILELISTONLY
 
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show("Моля, първо натиснете бутон Свързване. \r\n" + ex.Message ?? "");
+                System.Windows.MessageBox.Show("Моля, първо натиснете бутон Свързване. \r\n" + ex.Message);
             }
         }
 
@@ -1423,14 +1423,14 @@ RESTORE FILELISTONLY
                             if (Convert.ToBoolean(rowView["Checkbox"]))
                             {
 
-                                var firstFolderPath = folderBrowserDialog1.SelectedPath.ToString();
+                                var firstFolderPath = folderBrowserDialog1.SelectedPath;
 
 
                                 con.server = server;
                                 con.user = user;
                                 con.password = password;
                                 con.OpenConnection();
-                                con.SqlQuery("USE MASTER BACKUP DATABASE " + rowView.Row[0].ToString() + " TO DISK = '" + firstFolderPath.ToString() + "\\" + rowView.Row[0].ToString() + ".bak' ");
+                                con.SqlQuery("USE MASTER BACKUP DATABASE " + rowView.Row[0].ToString() + " TO DISK = '" + firstFolderPath + "\\" + rowView.Row[0].ToString() + ".bak' ");
                                 con.NonQueryEx();
                             }
                         }
@@ -1440,7 +1440,7 @@ RESTORE FILELISTONLY
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show("Моля, първо натиснете бутон Свързване. \r\n"  + ex.Message ?? "");
+                        MessageBox.Show("Моля, първо натиснете бутон Свързване. \r\n"  + ex.Message);
                     }
                 }
             }
@@ -1463,7 +1463,7 @@ RESTORE FILELISTONLY
                         con.user = user;
                         con.password = password;
                         con.OpenConnection();
-                        con.SqlQuery("USE MASTER USE master;\r\n\r\nALTER DATABASE " + rowView.Row[0].ToString() +" SET SINGLE_USER WITH ROLLBACK IMMEDIATE;\r\n DROP DATABASE "+ rowView.Row[0].ToString()?? "");
+                        con.SqlQuery("USE MASTER USE master;\r\n\r\nALTER DATABASE " + rowView.Row[0].ToString() +" SET SINGLE_USER WITH ROLLBACK IMMEDIATE;\r\n DROP DATABASE "+ rowView.Row[0].ToString());
                         con.NonQueryEx();
                     }
                 }
@@ -1479,7 +1479,7 @@ RESTORE FILELISTONLY
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Моля, първо натиснете бутон Свързване. \r\n"  + ex.Message ?? "");
+                MessageBox.Show("Моля, първо натиснете бутон Свързване. \r\n"  + ex.Message);
             }
         }
 
@@ -1503,7 +1503,7 @@ RESTORE FILELISTONLY
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Няма създаден TelbebexDatabaseCatalog. \r\n" + ex.Message ?? "");
+                MessageBox.Show("Няма създаден TelbebexDatabaseCatalog. \r\n" + ex.Message);
             }
 
         }
@@ -1519,7 +1519,7 @@ RESTORE FILELISTONLY
                 DataTable table3 = new DataTable();
 
                 con.OpenConnection();
-                SqlCommand kommand = new SqlCommand("use " + databaseForQueryComboBox.Text + " " + queryTextBox.Text ?? "", con.conn);
+                SqlCommand kommand = new SqlCommand("use " + databaseForQueryComboBox.Text + " " + queryTextBox.Text, con.conn);
                 kommand.CommandText = System.Text.RegularExpressions.Regex.Replace(kommand.CommandText, @"^\s*go\s*$", "", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 SqlDataAdapter da = new SqlDataAdapter(kommand);
 
@@ -1539,7 +1539,7 @@ RESTORE FILELISTONLY
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Въведете заявка вляво от бутона. \r\n"  + ex.Message ?? "");
+                MessageBox.Show("Въведете заявка вляво от бутона. \r\n"  + ex.Message);
             }
         }
 
@@ -1573,7 +1573,7 @@ RESTORE FILELISTONLY
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Моля, първо натиснете бутон Свързване \r\n" + ex.Message ?? "");
+                MessageBox.Show("Моля, първо натиснете бутон Свързване \r\n" + ex.Message);
             }
 
         }
@@ -1618,7 +1618,7 @@ RESTORE FILELISTONLY
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Моля, първо натиснете бутон Свързване.  \r\n"  + ex.Message ?? "");
+                MessageBox.Show("Моля, първо натиснете бутон Свързване.  \r\n"  + ex.Message);
             }
 
         }
@@ -2311,7 +2311,7 @@ GO" ;
                   "                -%TEMP%\\RDBS\\Satage2\r\n" +
                   "            2.Посочените папки нямат необходимите права.\r\n" +
                   "            3.Посочената база данни няма никаква колация.\r\n" +
-                  "" + j.Message ?? "");
+                  "" + j.Message);
             }
 
         }
@@ -2346,7 +2346,7 @@ GO" ;
 
             catch (Exception ex)
             {
-                MessageBox.Show("Моля, първо натиснете бутон Свързване.\r\n" + ex.Message ?? "");
+                MessageBox.Show("Моля, първо натиснете бутон Свързване.\r\n" + ex.Message);
             }
         }
 
@@ -2391,7 +2391,7 @@ GO" ;
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Неуспешно зададохте пълни права на файл за регистрация - ТРЗ Про!\r\n" + ex.Message ?? "");
+                MessageBox.Show("Неуспешно зададохте пълни права на файл за регистрация - ТРЗ Про!\r\n" + ex.Message);
             }
         }
 
@@ -2407,7 +2407,7 @@ GO" ;
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Неуспешно зададохте пълни права на файл за регистрация - Делта Про! \r\n" + ex.Message ?? "");
+                MessageBox.Show("Неуспешно зададохте пълни права на файл за регистрация - Делта Про! \r\n" + ex.Message);
             }
 
         }
@@ -2461,7 +2461,7 @@ GO" ;
             }
             catch(Exception eqew)
             {
-                MessageBox.Show("Паролата не е сменена!  \r\n"+ eqew.Message?? "");
+                MessageBox.Show("Паролата не е сменена!  \r\n"+ eqew.Message);
             }
 
 
@@ -2693,7 +2693,7 @@ SELECT TOP 1000 [Name]
                 serverBOX.Text = selectedInstances;
 
 
-               System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър "+ InstancesComboBox.SelectedValue.ToString()??"", "", System.Windows.Forms.MessageBoxButtons.YesNo);
+               System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър "+ InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
                if (ee == System.Windows.Forms.DialogResult.Yes)
                {
                    connectionButton_Click(this, null);
@@ -2702,11 +2702,11 @@ SELECT TOP 1000 [Name]
             }
             else if (InstancesComboBox.SelectedIndex == 1)
             {
-                var selectedInstances = "localhost\\" +InstancesComboBox.SelectedValue.ToString()?? "";
+                var selectedInstances = "localhost\\" +InstancesComboBox.SelectedValue.ToString();
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString() ?? "", "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
                 if (ee == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
@@ -2715,11 +2715,11 @@ SELECT TOP 1000 [Name]
             }
             else if (InstancesComboBox.SelectedIndex == 2)
             {
-                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString() ?? "";
+                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString();
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString() ?? "", "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
                 if (ee == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
@@ -2728,11 +2728,11 @@ SELECT TOP 1000 [Name]
             }
             else if (InstancesComboBox.SelectedIndex == 3)
             {
-                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString() ?? "";
+                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString();
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString() ?? "", "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
                 if (ee == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
@@ -2741,11 +2741,11 @@ SELECT TOP 1000 [Name]
             }
             else if (InstancesComboBox.SelectedIndex == 4)
             {
-                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString() ?? "";
+                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString();
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString() ?? "", "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
                 if (ee == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
@@ -2754,11 +2754,11 @@ SELECT TOP 1000 [Name]
             }
             else if (InstancesComboBox.SelectedIndex == 5)
             {
-                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString() ?? "";
+                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString();
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString() ?? "", "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
                 if (ee == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
@@ -2767,11 +2767,11 @@ SELECT TOP 1000 [Name]
             }
             else if (InstancesComboBox.SelectedIndex == 6)
             {
-                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString() ?? "";
+                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString();
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString() ?? "", "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
                 if (ee == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
@@ -2780,11 +2780,11 @@ SELECT TOP 1000 [Name]
             }
             else if (InstancesComboBox.SelectedIndex == 7)
             {
-                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString() ?? "";
+                var selectedInstances = "localhost\\" + InstancesComboBox.SelectedValue.ToString();
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString() ?? "", "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
                 if (ee == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
@@ -3045,7 +3045,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
 
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message??"");
+                MessageBox.Show(ex.Message);
             }
 
 
@@ -3185,7 +3185,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
                 oMsg.Subject = "Тест за автоматизация";
                 oMsg.Body = "Тест за автоматизация брак меее";
 
-                oMsg.Attachments.Add(System.IO.Directory.GetCurrentDirectory().ToString()+"\\PDF\\Accounting\\"+AccountingQuestionsCombobox.SelectedValue.ToString()+".pdf", Microsoft.Office.Interop.Outlook.OlAttachmentType.olByValue, 1);
+                oMsg.Attachments.Add(System.IO.Directory.GetCurrentDirectory()+"\\PDF\\Accounting\\"+AccountingQuestionsCombobox.SelectedValue.ToString()+".pdf", Microsoft.Office.Interop.Outlook.OlAttachmentType.olByValue, 1);
                             oMsg.Send();
             }
           
@@ -3205,7 +3205,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
             catch (System.Net.WebException)
             {
             }
-            if (externalIp.ToString() == "203.0.113.10\n")
+            if (externalIp == "203.0.113.10\n")
             {
                 try
                 {
@@ -3233,7 +3233,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
                     MessageBox.Show(r.Message);
                 }
             }
-            else if (externalIp.ToString() != "203.0.113.10\n")
+            else if (externalIp != "203.0.113.10\n")
             {
                 try
                 {
@@ -3266,7 +3266,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
         private void AccountingQuestionsCombobox_DropDown(object sender, EventArgs e)
         {
             AccountingQuestionsCombobox.Items.Clear();
-            var names = Directory.GetFiles(Directory.GetCurrentDirectory().ToString()+ "\\PDF\\Accounting\\", "*.pdf");
+            var names = Directory.GetFiles(Directory.GetCurrentDirectory()+ "\\PDF\\Accounting\\", "*.pdf");
             foreach (var name in names)
             {
                 var lastsumb = name.Substring(name.LastIndexOf("\\") +1);
@@ -3281,7 +3281,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
         private void WarehouseQuestionsCombobox_DropDown(object sender, EventArgs e)
         {
             WarehouseQuestionsCombobox.Items.Clear();
-            var names = Directory.GetFiles(Directory.GetCurrentDirectory().ToString() + "\\PDF\\Warehouse\\", "*.pdf");
+            var names = Directory.GetFiles(Directory.GetCurrentDirectory() + "\\PDF\\Warehouse\\", "*.pdf");
             foreach (var name in names)
             {
                 var lastsumb = name.Substring(name.LastIndexOf("\\") + 1);
