@@ -150,8 +150,8 @@ namespace Helper
                 }
                 else
                 {
-                    string rs =  key.GetValue("DisplayVersion").ToString();
-                    if(rs.ToString() != Assembly.GetName().Version.ToString())
+                    string displayVersion = key.GetValue("DisplayVersion").ToString();
+                    if(displayVersion != Assembly.GetName().Version.ToString())
                     {
                         key.SetValue("DisplayVersion", Assembly.GetName().Version, RegistryValueKind.String);
                     }
@@ -226,7 +226,6 @@ namespace Helper
         }
         private void ChangeCollation_DoWork(object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker worker = sender as BackgroundWorker;
             executeFiles(myDir, myDirSecondStage, sqlConn);
 
         }
@@ -337,7 +336,6 @@ namespace Helper
                 con.user = user;
                 con.password = password;
                 con.OpenConnection();
-                string pz = "select name from sys.fn_HelpCollations()";
 
 
 
@@ -347,8 +345,7 @@ namespace Helper
 
                 while (dataReader.Read())
                 {
-                    pz = dataReader[0].ToString();
-                    cbCollation.Items.Add(pz);
+                    cbCollation.Items.Add(dataReader[0].ToString());
                     cbCollation.SelectedItem = "Cyrillic_General_CI_AS";
 
                 }
@@ -432,8 +429,7 @@ namespace Helper
 
                 while (dataReader.Read())
                 {
-                    instances = dataReader[0].ToString();
-                    InstancesComboBox.Items.Add(instances);
+                    InstancesComboBox.Items.Add(dataReader[0].ToString());
                 }
                 InstancesComboBox.SelectedIndex = -1;
                 
@@ -711,7 +707,7 @@ namespace Helper
                         " \r\n" +
                         "CLOSE db_cursor   \r\n" +
                         "DEALLOCATE db_cursor");
-                    DataTable table = con.QueryEx();
+                    con.QueryEx();
 
 
                 }
@@ -880,7 +876,7 @@ namespace Helper
                 }
 
                 //select folder to show in datagrid
-                System.Windows.Forms.DialogResult result = folderDlg.ShowDialog();
+                folderDlg.ShowDialog();
 
                 // Process all files in the directory
                 string[] fileEntries = Directory.GetFiles(folderDlg.SelectedPath, "*.mdf", SearchOption.AllDirectories);
@@ -907,7 +903,7 @@ namespace Helper
 
 
 
-                var noMatchingNames = objNamewithExtOnly.Select(x => x).Except(masiv2).ToArray();
+                var noMatchingNames = objNamewithExtOnly.Except(masiv2).ToArray();
 
                 dataTableSelectDatabases.Clear();
 
@@ -1057,12 +1053,7 @@ namespace Helper
             System.Windows.Forms.FolderBrowserDialog folderDlg = new System.Windows.Forms.FolderBrowserDialog();
             System.Windows.Forms.DialogResult result = folderDlg.ShowDialog();
 
-            if (result == System.Windows.Forms.DialogResult.OK && !string.IsNullOrWhiteSpace(folderDlg.SelectedPath))
-            {
-               var filePaths = Directory.GetFiles(folderDlg.SelectedPath, "*.*")
-                      .Where(s => s.EndsWith(".zip") || s.EndsWith(".bak"));
-            }
-            else
+            if (result != System.Windows.Forms.DialogResult.OK || string.IsNullOrWhiteSpace(folderDlg.SelectedPath))
             {
                 return;
 
@@ -1073,8 +1064,6 @@ namespace Helper
             string[] files = Directory.GetFiles(folderDlg.SelectedPath, "*.bak", SearchOption.AllDirectories);
             string[] filesZip = Directory.GetFiles(folderDlg.SelectedPath, "*.zip", SearchOption.AllDirectories);
 
-            var filess = Directory.GetFiles(folderDlg.SelectedPath, "*.*")
-                        .Where(s => s.EndsWith(".zip") || s.EndsWith(".bak"));
             
             var table = new DataTable();
             {
@@ -1087,15 +1076,13 @@ namespace Helper
             for (int i = 0; i < files.Length; ++i)
             {
                 FileInfo myFile = new FileInfo(files[i]);
-                FileInfo RawFileName = new FileInfo(files[i]);
-                table.Rows.Add(Path.GetFileNameWithoutExtension(myFile.Name), myFile.DirectoryName, Path.GetFileName(RawFileName.Name)?.ToString());
+                table.Rows.Add(Path.GetFileNameWithoutExtension(myFile.Name), myFile.DirectoryName, myFile.Name);
             }
 
             for (int i = 0; i < filesZip.Length; ++i)
             {
                 FileInfo myFile = new FileInfo(filesZip[i]);
-                FileInfo RawFileName = new FileInfo(filesZip[i]);
-                table.Rows.Add(Path.GetFileNameWithoutExtension(myFile.Name), myFile.DirectoryName, Path.GetFileName(RawFileName.Name)?.ToString());
+                table.Rows.Add(Path.GetFileNameWithoutExtension(myFile.Name), myFile.DirectoryName, myFile.Name);
             }
 
 
@@ -1236,7 +1223,6 @@ RESTORE FILELISTONLY
                         {
 
                             var filepathg = rowView.Row[1].ToString() + "\\"+ rowView.Row[2].ToString();
-                            var zipNewPath = rowView.Row[1].ToString() + "\\";
                             //open zip and get look inside 
                             using (var farZip = ZipFile.OpenRead(filepathg))
                             if (farZip.Entries != null && farZip.Entries.Count > 0)
@@ -1423,14 +1409,13 @@ RESTORE FILELISTONLY
                             if (Convert.ToBoolean(rowView["Checkbox"]))
                             {
 
-                                var firstFolderPath = folderBrowserDialog1.SelectedPath;
 
 
                                 con.server = server;
                                 con.user = user;
                                 con.password = password;
                                 con.OpenConnection();
-                                con.SqlQuery("USE MASTER BACKUP DATABASE " + rowView.Row[0].ToString() + " TO DISK = '" + firstFolderPath + "\\" + rowView.Row[0].ToString() + ".bak' ");
+                                con.SqlQuery("USE MASTER BACKUP DATABASE " + rowView.Row[0].ToString() + " TO DISK = '" + folderBrowserDialog1.SelectedPath + "\\" + rowView.Row[0].ToString() + ".bak' ");
                                 con.NonQueryEx();
                             }
                         }
@@ -2194,13 +2179,12 @@ GO" ;
 
 
                     Server server = new Microsoft.SqlServer.Management.Smo.Server(new ServerConnection(sqlConn));
-                    string script = string.Empty;
                     
 
                     try
                     {
 
-                        script = File.ReadAllText(file2.FullName);
+                        string script = File.ReadAllText(file2.FullName);
 
 
                         server.ConnectionContext.ExecuteNonQuery(script);
@@ -2229,7 +2213,6 @@ GO" ;
 
                     try
                     {
-                        var scriptText = file2.FullName;
                         StreamReader sr = new StreamReader(file2.FullName, Encoding.GetEncoding("windows-1251"));
                         string url = sr.ReadToEnd();
                         sr.Close();
@@ -2471,7 +2454,6 @@ GO" ;
         private void fixRegistrationDeltaProButton_Click(object sender, RoutedEventArgs e)
         {
 
-            var codeBase = new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
             var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
             var exePath = System.IO.Path.Combine(baseDirectory, "Fix_DeltaPro.exe");
 
@@ -2484,7 +2466,6 @@ GO" ;
 
         private void fixRegistrationTRZPro_Click(object sender, RoutedEventArgs e)
         {
-            var codeBase = new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
             var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
             var exePath = System.IO.Path.Combine(baseDirectory, "FixReg_TRZ.exe");
 
@@ -2513,9 +2494,6 @@ SELECT TOP 1000 [Name]
   FROM [TelbebexDatabasesCatalog].[dbo].[TelbebexDatabases]
   where name like @name or CompanyName like @name", con.conn);
             kommand.Parameters.AddWithValue("@search", this.srcDataGridTextBox.Text);
-            kommand.CommandText.Replace("Go", "");
-            kommand.CommandText.Replace("GO", "");
-            kommand.CommandText.Replace("go", "");
             SqlDataAdapter da = new SqlDataAdapter(kommand);
 
             da.Fill(table3);
@@ -2548,9 +2526,6 @@ SELECT TOP 1000 [Name]
   where name like @name or CompanyName like @name", con.conn);
                     kommand.Parameters.AddWithValue("@search", this.srcDataGridTextBox.Text);
 
-                    kommand.CommandText.Replace("Go", "");
-                    kommand.CommandText.Replace("GO", "");
-                    kommand.CommandText.Replace("go", "");
                     SqlDataAdapter da = new SqlDataAdapter(kommand);
 
                     da.Fill(table3);
@@ -2954,11 +2929,8 @@ SELECT TOP 1000 [Name]
                 con.password = password;
                 DataTable table3 = new DataTable();
                 con.OpenConnection();
-                SqlCommand kommand = new SqlCommand("use " + parent.Header.ToString() + " select * from " + selectedItem.Header.ToString() + "", con.conn);
+                SqlCommand kommand = new SqlCommand("use " + parent.Header.ToString() + " select * from " + selectedItem.Header.ToString(), con.conn);
                 queryTextBox.Text = kommand.CommandText;
-                kommand.CommandText.Replace("Go", "");
-                kommand.CommandText.Replace("GO", "");
-                kommand.CommandText.Replace("go", "");
                 SqlDataAdapter da = new SqlDataAdapter(kommand);
 
                 da.Fill(table3);
