@@ -366,7 +366,7 @@ namespace Helper
                 con.OpenConnection();
 
 
-                string sqlVerzion = "SELECT\r\n" +
+                string sqlVersion = "SELECT\r\n" +
                     "  CASE \r\n" +
                     "     WHEN CONVERT(VARCHAR(128), SERVERPROPERTY ('productversion')) like '8%' THEN 'SQL2000'\r\n" +
                     "     WHEN CONVERT(VARCHAR(128), SERVERPROPERTY ('productversion')) like '9%' THEN 'SQL2005'\r\n" +
@@ -384,13 +384,13 @@ namespace Helper
 
 
 
-                con.SqlQuery(sqlVerzion);
+                con.SqlQuery(sqlVersion);
                 SqlDataReader dataReader = con.cmd.ExecuteReader();
 
                 while (dataReader.Read())
                 {
-                    sqlVerzion = dataReader[0] + " " + dataReader[1] + " " + dataReader[2] + " " + dataReader[3];
-                    sqlVersionShowLabel.Content = sqlVerzion;
+                    sqlVersion = dataReader[0] + " " + dataReader[1] + " " + dataReader[2] + " " + dataReader[3];
+                    sqlVersionShowLabel.Content = sqlVersion;
 
                 }
             }
@@ -880,7 +880,7 @@ namespace Helper
 
                 // Process all files in the directory
                 string[] fileEntries = Directory.GetFiles(folderDlg.SelectedPath, "*.mdf", SearchOption.AllDirectories);
-                var objNamewithExtOnly = from fileName in fileEntries
+                var mdfNames = from fileName in fileEntries
                                          select Path.GetFileNameWithoutExtension(fileName);
 
 
@@ -899,11 +899,11 @@ namespace Helper
 
 
 
-                var masiv2 = dataTableSelectDatabases.AsEnumerable().Select(x => x.Field<string>("Name")).ToArray();
+                var attachedNames = dataTableSelectDatabases.AsEnumerable().Select(x => x.Field<string>("Name")).ToArray();
 
 
 
-                var noMatchingNames = objNamewithExtOnly.Except(masiv2).ToArray();
+                var noMatchingNames = mdfNames.Except(attachedNames).ToArray();
 
                 dataTableSelectDatabases.Clear();
 
@@ -911,14 +911,14 @@ namespace Helper
 
                 
 
-                foreach (var booksTrk in noMatchingNames)
+                foreach (var mdfName in noMatchingNames)
                 {
-                    string[] ldfEntrie = Directory.GetFiles(folderDlg.SelectedPath, booksTrk + "*.ldf", SearchOption.AllDirectories);
-                    foreach (var fileLDF in ldfEntrie)
+                    string[] ldfFiles = Directory.GetFiles(folderDlg.SelectedPath, mdfName + "*.ldf", SearchOption.AllDirectories);
+                    foreach (var ldfFile in ldfFiles)
                     {
 
 
-                        dataTableSelectDatabases.Rows.Add(booksTrk, Path.GetDirectoryName(fileEntries.First(fileName => Path.GetFileNameWithoutExtension(fileName) == booksTrk)), fileLDF);
+                        dataTableSelectDatabases.Rows.Add(mdfName, Path.GetDirectoryName(fileEntries.First(fileName => Path.GetFileNameWithoutExtension(fileName) == mdfName)), ldfFile);
                     }
                 }
 
@@ -1113,9 +1113,9 @@ namespace Helper
                 {
                     if (Convert.ToBoolean(rowView["Checkbox"]))
                     {
-                        String TEST = rowView.Row[2].ToString();
+                        String fileName = rowView.Row[2].ToString();
 
-                            if (TEST.ToLower().Contains(".bak"))
+                            if (fileName.ToLower().Contains(".bak"))
                             {
                                 con.server = server;
                                 con.user = user;
@@ -1219,35 +1219,34 @@ RESTORE FILELISTONLY
 
                            
 
-                        else if (TEST.ToLower().Contains(".zip"))
+                        else if (fileName.ToLower().Contains(".zip"))
                         {
 
-                            var filepathg = rowView.Row[1].ToString() + "\\"+ rowView.Row[2].ToString();
+                            var zipPath = rowView.Row[1].ToString() + "\\"+ rowView.Row[2].ToString();
                             //open zip and get look inside 
-                            using (var farZip = ZipFile.OpenRead(filepathg))
-                            if (farZip.Entries != null && farZip.Entries.Count > 0)
+                            using (var zipArchive = ZipFile.OpenRead(zipPath))
+                            if (zipArchive.Entries != null && zipArchive.Entries.Count > 0)
                             {
-                                foreach (ZipArchiveEntry entry in farZip.Entries)
+                                foreach (ZipArchiveEntry entry in zipArchive.Entries)
                                 {
                                     if(entry.FullName.Contains(".bak"))
                                     {
-                                        ZipFile.ExtractToDirectory(filepathg, ArchiveFolder);
-                                        DirectoryInfo diraeq = new DirectoryInfo(ArchiveFolder);
-                                        System.IO.FileInfo[] diraeq2 = diraeq.GetFiles();
-                                        for (int i = 0; i < diraeq2.Length; i++)
+                                        ZipFile.ExtractToDirectory(zipPath, ArchiveFolder);
+                                        DirectoryInfo archiveDir = new DirectoryInfo(ArchiveFolder);
+                                        System.IO.FileInfo[] archiveFiles = archiveDir.GetFiles();
+                                        for (int i = 0; i < archiveFiles.Length; i++)
                                         {
-                                            System.IO.FileInfo file2 = diraeq2[i];
-                                            if (file2.Extension == ".bak" || file2.Extension == ".BAK")
+                                            System.IO.FileInfo archiveFile = archiveFiles[i];
+                                            if (archiveFile.Extension == ".bak" || archiveFile.Extension == ".BAK")
                                             {
-                                                DirectoryInfo diraeq3 = new DirectoryInfo(ArchiveFolder);                                                
-                                                foreach (FileInfo file in diraeq3.GetFiles())
+                                                foreach (FileInfo file in archiveDir.GetFiles())
                                                 {
                                                     try
                                                     {
 
 
 
-                                                        string uno3 = System.IO.Path.GetFileNameWithoutExtension(file.Name);
+                                                        string databaseName = System.IO.Path.GetFileNameWithoutExtension(file.Name);
                                                         con.server = server;
                                                         con.user = user;
                                                         con.password = password;
@@ -1341,19 +1340,19 @@ RESTORE FILELISTONLY
                                                                             MOVE @LogicalNameData TO  @path2,
                                                                             MOVE @LogicalNameLog TO @path3
 ,stats=10,replace");
-                                                        con.cmd.Parameters.AddWithValue("@name", uno3);
-                                                        con.cmd.Parameters.AddWithValue("@bakPath", ArchiveFolder + uno3 + ".bak");
+                                                        con.cmd.Parameters.AddWithValue("@name", databaseName);
+                                                        con.cmd.Parameters.AddWithValue("@bakPath", ArchiveFolder + databaseName + ".bak");
                                                         con.NonQueryEx();
 
 
                                                     }
-                                                    catch (Exception er)
+                                                    catch (Exception ex)
                                                     {
-                                                        System.Windows.MessageBox.Show(er.Message);
+                                                        System.Windows.MessageBox.Show(ex.Message);
                                                     }
                                                 }
 
-                                                foreach (FileInfo file in diraeq3.GetFiles())
+                                                foreach (FileInfo file in archiveDir.GetFiles())
                                                 {
 
                                                
@@ -1375,8 +1374,8 @@ RESTORE FILELISTONLY
 
 
                 }
-                System.Windows.Forms.DialogResult result321 = System.Windows.Forms.MessageBox.Show("Всички избрани бази са възстановени! Желаете ли обновяване на DatabaseCatalog?", "Success!", System.Windows.Forms.MessageBoxButtons.YesNo);
-                if (result321 == System.Windows.Forms.DialogResult.Yes)
+                System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show("Всички избрани бази са възстановени! Желаете ли обновяване на DatabaseCatalog?", "Success!", System.Windows.Forms.MessageBoxButtons.YesNo);
+                if (result == System.Windows.Forms.DialogResult.Yes)
                 {
                     refreshDBCatalogButton_Click(this, null);
                 }
@@ -1395,9 +1394,9 @@ RESTORE FILELISTONLY
         private void archiveSelectedButton_Click(object sender, RoutedEventArgs e)
         {
             var folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();
-            System.Windows.Forms.DialogResult result123 = folderBrowserDialog1.ShowDialog();
+            System.Windows.Forms.DialogResult result = folderBrowserDialog1.ShowDialog();
             {
-                if (result123 == System.Windows.Forms.DialogResult.OK)
+                if (result == System.Windows.Forms.DialogResult.OK)
                 {
                     try
                     {
@@ -1501,18 +1500,18 @@ RESTORE FILELISTONLY
                 con.server = server;
                 con.user = user;
                 con.password = password;
-                DataTable table3 = new DataTable();
+                DataTable table = new DataTable();
 
                 con.OpenConnection();
-                SqlCommand kommand = new SqlCommand("use " + databaseForQueryComboBox.Text + " " + queryTextBox.Text, con.conn);
-                kommand.CommandText = System.Text.RegularExpressions.Regex.Replace(kommand.CommandText, @"^\s*go\s*$", "", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-                SqlDataAdapter da = new SqlDataAdapter(kommand);
+                SqlCommand command = new SqlCommand("use " + databaseForQueryComboBox.Text + " " + queryTextBox.Text, con.conn);
+                command.CommandText = System.Text.RegularExpressions.Regex.Replace(command.CommandText, @"^\s*go\s*$", "", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                SqlDataAdapter da = new SqlDataAdapter(command);
 
-                da.Fill(table3);
+                da.Fill(table);
 
 
                 dataGrid1.AutoGenerateColumns = true;
-                dataGrid1.ItemsSource = table3.DefaultView;
+                dataGrid1.ItemsSource = table.DefaultView;
 
 
 
@@ -2169,12 +2168,12 @@ GO" ;
 
            
 
-            DirectoryInfo diraeq = new DirectoryInfo(targetDirFirstStage);
-            System.IO.FileInfo[] diraeq2 = diraeq.GetFiles();
-            for (int i = 0; i < diraeq2.Length; i++)
+            DirectoryInfo firstStageDir = new DirectoryInfo(targetDirFirstStage);
+            System.IO.FileInfo[] firstStageFiles = firstStageDir.GetFiles();
+            for (int i = 0; i < firstStageFiles.Length; i++)
             {
-                System.IO.FileInfo file2 = diraeq2[i];
-                if (file2.Extension == ".sql" || file2.Extension == ".SQL")
+                System.IO.FileInfo file = firstStageFiles[i];
+                if (file.Extension == ".sql" || file.Extension == ".SQL")
                 {
 
 
@@ -2184,27 +2183,27 @@ GO" ;
                     try
                     {
 
-                        string script = File.ReadAllText(file2.FullName);
+                        string script = File.ReadAllText(file.FullName);
 
 
                         server.ConnectionContext.ExecuteNonQuery(script);
                         server.ConnectionContext.Disconnect();
                     }
 
-                    catch (Exception ed)
+                    catch (Exception ex)
                     {
-                        MessageBox.Show(ed.Message);
+                        MessageBox.Show(ex.Message);
                     }
-                    file2.Delete();
+                    file.Delete();
 
                 }
             }
-            DirectoryInfo diraeq3 = new DirectoryInfo(targetDirSecondStage);
-            System.IO.FileInfo[] diraee43 = diraeq3.GetFiles();
-            for (int i = 0; i < diraee43.Length; i++)
+            DirectoryInfo secondStageDir = new DirectoryInfo(targetDirSecondStage);
+            System.IO.FileInfo[] secondStageFiles = secondStageDir.GetFiles();
+            for (int i = 0; i < secondStageFiles.Length; i++)
             {
-                System.IO.FileInfo file2 = diraee43[i];
-                if (file2.Extension == ".sql" || file2.Extension == ".SQL")
+                System.IO.FileInfo file = secondStageFiles[i];
+                if (file.Extension == ".sql" || file.Extension == ".SQL")
                 {
 
 
@@ -2213,19 +2212,19 @@ GO" ;
 
                     try
                     {
-                        StreamReader sr = new StreamReader(file2.FullName, Encoding.GetEncoding("windows-1251"));
-                        string url = sr.ReadToEnd();
+                        StreamReader sr = new StreamReader(file.FullName, Encoding.GetEncoding("windows-1251"));
+                        string script = sr.ReadToEnd();
                         sr.Close();
 
-                        server.ConnectionContext.ExecuteNonQuery(url);
-                        file2.Delete();
+                        server.ConnectionContext.ExecuteNonQuery(script);
+                        file.Delete();
                        
                         server.ConnectionContext.Disconnect();
                     }
 
-                    catch (Exception ed)
+                    catch (Exception ex)
                     {
-                        MessageBox.Show(ed.Message);
+                        MessageBox.Show(ex.Message);
                         
                     }
 
@@ -2259,18 +2258,18 @@ GO" ;
                     {
                         try
                         {
-                            string nameOfDatabaseFromCollation = CollationQuery(rowView.Row[0].ToString(), myDirSecondStage, cbCollation.SelectedItem.ToString());
+                            string collationScript = CollationQuery(rowView.Row[0].ToString(), myDirSecondStage, cbCollation.SelectedItem.ToString());
 
                             StreamWriter outputFile = new StreamWriter(myDir + rowView.Row[0].ToString() + ".sql", false);
 
-                            outputFile.WriteLine(nameOfDatabaseFromCollation);
+                            outputFile.WriteLine(collationScript);
 
                             outputFile.Close();
                             executeFiles(myDir, myDirSecondStage, sqlConn);
                         }
-                        catch (Exception i)
+                        catch (Exception ex)
                         {
-                            MessageBox.Show(i.Message);
+                            MessageBox.Show(ex.Message);
                         }
                     }
 
@@ -2285,7 +2284,7 @@ GO" ;
                 }
                 MessageBox.Show("След потвърждаване на съобщението ще започна смяна на колацията. Моля, изчакайте съобщение за потвърждене, че е смена колацията.");
             }
-            catch (Exception j)
+            catch (Exception ex)
             {
 
                 MessageBox.Show("Възможни грешки:\r\n" +
@@ -2294,7 +2293,7 @@ GO" ;
                   "                -%TEMP%\\RDBS\\Satage2\r\n" +
                   "            2.Посочените папки нямат необходимите права.\r\n" +
                   "            3.Посочената база данни няма никаква колация.\r\n" +
-                  "" + j.Message);
+                  ex.Message);
             }
 
         }
@@ -2442,9 +2441,9 @@ GO" ;
                 con.NonQueryEx();
                 MessageBox.Show("Паролата е сменена на "+  changeSAPasswordTextBox.Text+ ".");
             }
-            catch(Exception eqew)
+            catch(Exception ex)
             {
-                MessageBox.Show("Паролата не е сменена!  \r\n"+ eqew.Message);
+                MessageBox.Show("Паролата не е сменена!  \r\n"+ ex.Message);
             }
 
 
@@ -2482,9 +2481,9 @@ GO" ;
             con.server = server;
             con.user = user;
             con.password = password;
-            DataTable table3 = new DataTable();
+            DataTable table = new DataTable();
             con.OpenConnection();
-            SqlCommand kommand = new SqlCommand(@"declare @name as nvarchar(50)
+            SqlCommand command = new SqlCommand(@"declare @name as nvarchar(50)
 set @name = '%' + @search + '%'
 SELECT TOP 1000 [Name]
       ,[CompanyName]
@@ -2493,14 +2492,14 @@ SELECT TOP 1000 [Name]
       ,[Code]
   FROM [TelbebexDatabasesCatalog].[dbo].[TelbebexDatabases]
   where name like @name or CompanyName like @name", con.conn);
-            kommand.Parameters.AddWithValue("@search", this.srcDataGridTextBox.Text);
-            SqlDataAdapter da = new SqlDataAdapter(kommand);
+            command.Parameters.AddWithValue("@search", this.srcDataGridTextBox.Text);
+            SqlDataAdapter da = new SqlDataAdapter(command);
 
-            da.Fill(table3);
+            da.Fill(table);
 
 
             databaseDataGrid.AutoGenerateColumns = true;
-            databaseDataGrid.ItemsSource = table3.DefaultView;
+            databaseDataGrid.ItemsSource = table.DefaultView;
             con.conn.Close();
         }
 
@@ -2513,9 +2512,9 @@ SELECT TOP 1000 [Name]
                     con.server = server;
                     con.user = user;
                     con.password = password;
-                    DataTable table3 = new DataTable();
+                    DataTable table = new DataTable();
                     con.OpenConnection();
-                    SqlCommand kommand = new SqlCommand(@"declare @name as nvarchar(50)
+                    SqlCommand command = new SqlCommand(@"declare @name as nvarchar(50)
 set @name = '%' + @search + '%'
 SELECT TOP 1000 [Name]
       ,[CompanyName]
@@ -2524,20 +2523,20 @@ SELECT TOP 1000 [Name]
       ,[Code]
   FROM [TelbebexDatabasesCatalog].[dbo].[TelbebexDatabases]
   where name like @name or CompanyName like @name", con.conn);
-                    kommand.Parameters.AddWithValue("@search", this.srcDataGridTextBox.Text);
+                    command.Parameters.AddWithValue("@search", this.srcDataGridTextBox.Text);
 
-                    SqlDataAdapter da = new SqlDataAdapter(kommand);
+                    SqlDataAdapter da = new SqlDataAdapter(command);
 
-                    da.Fill(table3);
+                    da.Fill(table);
 
 
                     databaseDataGrid.AutoGenerateColumns = true;
-                    databaseDataGrid.ItemsSource = table3.DefaultView;
+                    databaseDataGrid.ItemsSource = table.DefaultView;
                     con.conn.Close();
                 }
-                catch(Exception rwr)
+                catch(Exception ex)
                 {
-                    MessageBox.Show(rwr.Message);
+                    MessageBox.Show(ex.Message);
                 }
 
             }
@@ -2635,9 +2634,9 @@ SELECT TOP 1000 [Name]
                     databaseDataGrid.ItemsSource = load.DefaultView;
                     this.DataContext = this;
                 }
-                catch(Exception e4eq)
+                catch(Exception ex)
                 {
-                    MessageBox.Show(e4eq.Message);
+                    MessageBox.Show(ex.Message);
                 }
 
 
@@ -2668,8 +2667,8 @@ SELECT TOP 1000 [Name]
                 serverBOX.Text = selectedInstances;
 
 
-               System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър "+ InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
-               if (ee == System.Windows.Forms.DialogResult.Yes)
+               System.Windows.Forms.DialogResult answer = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър "+ InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
+               if (answer == System.Windows.Forms.DialogResult.Yes)
                {
                    connectionButton_Click(this, null);
                }
@@ -2681,8 +2680,8 @@ SELECT TOP 1000 [Name]
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
-                if (ee == System.Windows.Forms.DialogResult.Yes)
+                System.Windows.Forms.DialogResult answer = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                if (answer == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
                 }
@@ -2694,8 +2693,8 @@ SELECT TOP 1000 [Name]
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
-                if (ee == System.Windows.Forms.DialogResult.Yes)
+                System.Windows.Forms.DialogResult answer = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                if (answer == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
                 }
@@ -2707,8 +2706,8 @@ SELECT TOP 1000 [Name]
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
-                if (ee == System.Windows.Forms.DialogResult.Yes)
+                System.Windows.Forms.DialogResult answer = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                if (answer == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
                 }
@@ -2720,8 +2719,8 @@ SELECT TOP 1000 [Name]
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
-                if (ee == System.Windows.Forms.DialogResult.Yes)
+                System.Windows.Forms.DialogResult answer = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                if (answer == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
                 }
@@ -2733,8 +2732,8 @@ SELECT TOP 1000 [Name]
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
-                if (ee == System.Windows.Forms.DialogResult.Yes)
+                System.Windows.Forms.DialogResult answer = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                if (answer == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
                 }
@@ -2746,8 +2745,8 @@ SELECT TOP 1000 [Name]
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
-                if (ee == System.Windows.Forms.DialogResult.Yes)
+                System.Windows.Forms.DialogResult answer = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                if (answer == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
                 }
@@ -2759,8 +2758,8 @@ SELECT TOP 1000 [Name]
                 serverBOX.Clear();
                 serverBOX.Text = selectedInstances;
 
-                System.Windows.Forms.DialogResult ee = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
-                if (ee == System.Windows.Forms.DialogResult.Yes)
+                System.Windows.Forms.DialogResult answer = System.Windows.Forms.MessageBox.Show("Жеалете ли свързване с инстанция на сървър " + InstancesComboBox.SelectedValue.ToString(), "", System.Windows.Forms.MessageBoxButtons.YesNo);
+                if (answer == System.Windows.Forms.DialogResult.Yes)
                 {
                     connectionButton_Click(this, null);
                 }
@@ -2927,17 +2926,17 @@ SELECT TOP 1000 [Name]
                 con.server = server;
                 con.user = user;
                 con.password = password;
-                DataTable table3 = new DataTable();
+                DataTable table = new DataTable();
                 con.OpenConnection();
-                SqlCommand kommand = new SqlCommand("use " + parent.Header.ToString() + " select * from " + selectedItem.Header.ToString(), con.conn);
-                queryTextBox.Text = kommand.CommandText;
-                SqlDataAdapter da = new SqlDataAdapter(kommand);
+                SqlCommand command = new SqlCommand("use " + parent.Header.ToString() + " select * from " + selectedItem.Header.ToString(), con.conn);
+                queryTextBox.Text = command.CommandText;
+                SqlDataAdapter da = new SqlDataAdapter(command);
 
-                da.Fill(table3);
+                da.Fill(table);
 
 
                 dataGrid1.AutoGenerateColumns = true;
-                dataGrid1.ItemsSource = table3.DefaultView;
+                dataGrid1.ItemsSource = table.DefaultView;
                 con.conn.Close();
 
 
@@ -3084,9 +3083,9 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
                 ProcessStart.startProcess("del \"C:\\Program Files(x86)\\Telbebex\\Warehouse Pro\\Integration.res\"");
                 ProcessStart.startProcess("reg delete HKEY_LOCAL_MACHINE\\SOFTWARE\\WOW6432Node\\Telbebex  /v Integration /f");
             }
-            catch(Exception dww)
+            catch(Exception ex)
             {
-                MessageBox.Show(dww.Message);
+                MessageBox.Show(ex.Message);
             }
 
 
@@ -3133,8 +3132,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
                     {
                         TreeViewItem treeViewItemTables = new TreeViewItem();
                         treeViewItemTables.Header = dR["table_name"].ToString();
-                        TreeViewItem tbl = row;
-                        tbl.Items.Add(treeViewItemTables);
+                        row.Items.Add(treeViewItemTables);
                     }
                 }
             }
@@ -3182,8 +3180,8 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
                 try
                 {
 
-                    string qq = "Server=intranet.example;Database=FAKTURI2017;User Id=" + ConfigurationManager.AppSettings["eikUser"] + ";Password=" + ConfigurationManager.AppSettings["eikPass"] + ";TrustServerCertificate=True;";
-                    SqlConnection connection = new SqlConnection(qq);
+                    string eikConnectionString = "Server=intranet.example;Database=FAKTURI2017;User Id=" + ConfigurationManager.AppSettings["eikUser"] + ";Password=" + ConfigurationManager.AppSettings["eikPass"] + ";TrustServerCertificate=True;";
+                    SqlConnection connection = new SqlConnection(eikConnectionString);
                     string script = "select top(1) email from partners where Bulstat=@bulstat";
 
 
@@ -3209,8 +3207,8 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
             {
                 try
                 {
-                    string qq = "Server=203.0.113.10;Database=FAKTURI2017;User Id=" + ConfigurationManager.AppSettings["eikUser"] + ";Password=" + ConfigurationManager.AppSettings["eikPass"] + ";TrustServerCertificate=True;";
-                    SqlConnection connection = new SqlConnection(qq);
+                    string eikConnectionString = "Server=203.0.113.10;Database=FAKTURI2017;User Id=" + ConfigurationManager.AppSettings["eikUser"] + ";Password=" + ConfigurationManager.AppSettings["eikPass"] + ";TrustServerCertificate=True;";
+                    SqlConnection connection = new SqlConnection(eikConnectionString);
                     string script = "select top(1) email from partners where Bulstat=@bulstat";
 
 
@@ -3241,11 +3239,11 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
             var names = Directory.GetFiles(Directory.GetCurrentDirectory()+ "\\PDF\\Accounting\\", "*.pdf");
             foreach (var name in names)
             {
-                var lastsumb = name.Substring(name.LastIndexOf("\\") +1);
-                var rawSymb= lastsumb.Substring(0, lastsumb.LastIndexOf("."));
+                var fileName = name.Substring(name.LastIndexOf("\\") +1);
+                var questionName= fileName.Substring(0, fileName.LastIndexOf("."));
 
                 AccountingQuestionsCombobox.Items.Add("");
-                AccountingQuestionsCombobox.Items.Add(rawSymb);
+                AccountingQuestionsCombobox.Items.Add(questionName);
             }
 
         }
@@ -3256,11 +3254,11 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
             var names = Directory.GetFiles(Directory.GetCurrentDirectory() + "\\PDF\\Warehouse\\", "*.pdf");
             foreach (var name in names)
             {
-                var lastsumb = name.Substring(name.LastIndexOf("\\") + 1);
-                var rawSymb = lastsumb.Substring(0, lastsumb.LastIndexOf("."));
+                var fileName = name.Substring(name.LastIndexOf("\\") + 1);
+                var questionName = fileName.Substring(0, fileName.LastIndexOf("."));
 
                 WarehouseQuestionsCombobox.Items.Add("");
-                WarehouseQuestionsCombobox.Items.Add(rawSymb);
+                WarehouseQuestionsCombobox.Items.Add(questionName);
             }
         }
     }
