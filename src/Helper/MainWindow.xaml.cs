@@ -124,7 +124,7 @@ namespace Helper
                     MessageBox.Show(xc.Message);                   
                 }
             }
-            else if (externalIp != "203.0.113.10\n")
+            else
             {
                 try
                 {
@@ -1607,7 +1607,7 @@ RESTORE FILELISTONLY
 
         }
 
-        //1.set colaction in selected databases query. set test variable to store its name because of cursor
+        // the script that changes the collation of one database; it writes the second-stage script into FileDir
         private string CollationQuery(string DBName, string FileDir , string CollationName)
         {
 
@@ -2334,10 +2334,7 @@ GO" ;
 
         private void cryptDecryptButton_Click(object sender, RoutedEventArgs e)
         {
-            if (ServiceTextBox.Text == ServicePassword.GetTemporaryServicePassword(Hour))
-            {
-            }
-            else
+            if (ServiceTextBox.Text != ServicePassword.GetTemporaryServicePassword(Hour))
             {
                 try
                 {
@@ -2399,7 +2396,7 @@ GO" ;
             var sc = new ServiceController("MSSQLSERVER");
             serverStatusTextbox.Text =sc.Status.ToString();
 
-            if (sc.Status.ToString() == "Running")
+            if (sc.Status == ServiceControllerStatus.Running)
             {
                 serverStatusTextbox.Background = Brushes.GreenYellow;                
             }
@@ -2646,21 +2643,7 @@ SELECT TOP 1000 [Name]
         private void InstancesComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             serverBOX.Clear();
-            if (InstancesComboBox.SelectedIndex == -1)
-            {
-                try
-                {
-
-
-                }
-                catch (Exception w)
-                {
-                    System.Windows.Forms.MessageBox.Show(w.Message);
-                }
-            }
-           
-
-            else if (InstancesComboBox.SelectedIndex == 0)
+            if (InstancesComboBox.SelectedIndex == 0)
             {
                 var selectedInstances = "localhost";
                 serverBOX.Clear();
@@ -3203,7 +3186,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
                     MessageBox.Show(r.Message);
                 }
             }
-            else if (externalIp != "203.0.113.10\n")
+            else
             {
                 try
                 {
