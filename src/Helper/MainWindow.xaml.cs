@@ -914,11 +914,12 @@ namespace Helper
                 foreach (var mdfName in noMatchingNames)
                 {
                     string[] ldfFiles = Directory.GetFiles(folderDlg.SelectedPath, mdfName + "*.ldf", SearchOption.AllDirectories);
+                    string mdfDirectory = Path.GetDirectoryName(fileEntries.First(fileName => Path.GetFileNameWithoutExtension(fileName) == mdfName));
                     foreach (var ldfFile in ldfFiles)
                     {
 
 
-                        dataTableSelectDatabases.Rows.Add(mdfName, Path.GetDirectoryName(fileEntries.First(fileName => Path.GetFileNameWithoutExtension(fileName) == mdfName)), ldfFile);
+                        dataTableSelectDatabases.Rows.Add(mdfName, mdfDirectory, ldfFile);
                     }
                 }
 
