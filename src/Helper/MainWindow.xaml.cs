@@ -105,14 +105,7 @@ namespace Helper
 
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.CreateSpecificCulture("en");
 
-            string externalIp = "";
-            try
-            {
-                externalIp = new System.Net.WebClient().DownloadString("http://icanhazip.com");
-            }
-            catch (System.Net.WebException)
-            {
-            }
+            string externalIp = GetExternalIp();
             if (externalIp == "203.0.113.10\n")
             {
                 try
@@ -163,6 +156,19 @@ namespace Helper
                 MessageBox.Show(xc.Message);
             }
             
+        }
+
+        // empty when the lookup fails, e.g. with no internet access
+        private static string GetExternalIp()
+        {
+            try
+            {
+                return new System.Net.WebClient().DownloadString("http://icanhazip.com");
+            }
+            catch (System.Net.WebException)
+            {
+                return "";
+            }
         }
 
         #region Properties
@@ -3151,14 +3157,7 @@ ALTER DATABASE " + rowView.Row[0].ToString() + @" SET MULTI_USER;");
         private void SearchEmailEIKButton_Click(object sender, RoutedEventArgs e)
         {
             //check for internal users
-            string externalIp = "";
-            try
-            {
-                externalIp = new System.Net.WebClient().DownloadString("http://icanhazip.com");
-            }
-            catch (System.Net.WebException)
-            {
-            }
+            string externalIp = GetExternalIp();
             if (externalIp == "203.0.113.10\n")
             {
                 try
